@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="AjaxHandler.ashx.cs" Class="TotalScheduleNew.AjaxHandler" %>
