@@ -64,6 +64,10 @@ namespace TotalScheduleNew.Tests
             Assert.Equal(new[] { seq, "Feed trip", "2026-05-06 09:00", "2026-05-07 18:00", "#a8d5ff", "ORGAN", "feed", "Room 1" },
                          new[] { "id", "title", "start", "end", "backgroundColor", "category", "writer", "location" }.Select(k => (string)all[1][k]));
             Assert.Equal(new[] { "Feed trip" }, Portal.Feed(cookie, "2026-05-01", "2026-05-31", "category", "'ORGAN'").Select(e => (string)e["title"]));
+
+            Portal.NewSchedule(Portal.Cookie("feed_peer"), "Peer visit", "2026-05-11 09:00", "2026-05-11 10:00");
+            JToken peer = Portal.Feed(cookie, "2026-05-01", "2026-05-31", "sharedemail", "feed_peer").Single();
+            Assert.Equal(new[] { "Peer visit", "feed" }, new[] { (string)peer["title"], (string)peer["constraint"] });
         }
 
         [Fact]
