@@ -54,10 +54,10 @@ namespace EP.PA.Contents.TotalSchedule
             foreach (string column in new[] { "SDATE", "EDATE", "TITLE", "SCHEDULT_STR" })
                 dt.Columns.Add(column);
 
+            string allDay = (lang ?? "").StartsWith("ko") ? "종일" : "All day";
             foreach (DataRow row in listSchedule("M", "", startDay, emailAlias, "", lang, "", Stamp(end).Substring(0, 10)).Rows)
             {
                 string sdt = row["START_DT"].ToString();
-                string allDay = (lang ?? "").StartsWith("ko") ? "종일" : "All day";
                 dt.Rows.Add(sdt.Substring(0, 10), row["END_DT"].ToString().Substring(0, 10), row["TITLE"],
                             row["ALL_DAY"].ToString() == "1" ? allDay : sdt.Substring(11));
             }
