@@ -156,7 +156,7 @@ namespace EP.PA.Contents.TotalSchedule
         }
 
         /// <summary>
-        /// 일정 변경: 작성자와 작성 부서는 그대로 둔다
+        /// 작성자 본인의 일정 변경: 작성자와 작성 부서는 그대로 둔다
         /// </summary>
         public bool modSchedule(string seq, string emailAlias, string category, string writeDate, int scheduleType, string scheduleColor, string holidayType,
                                 string location, string title, string contents, string startDate, string endDate, string categoryType, string repeatType,
@@ -164,10 +164,10 @@ namespace EP.PA.Contents.TotalSchedule
         {
             object[] values = { seq, category, writeDate, scheduleType, scheduleColor, holidayType, location, title, contents,
                                 Stamp(Convert.ToDateTime(startDate)), Stamp(Convert.ToDateTime(endDate)), categoryType, repeatType, repeatValue,
-                                scheduleExpire.ToString("0000-00-00"), emailAlert, remind, freeShareYN };
+                                scheduleExpire.ToString("0000-00-00"), emailAlert, remind, freeShareYN, emailAlias };
             string set = string.Join(", ", (EditColumns + ", FREE_SHARE_YN").Split(',').Select((column, i) => column.Trim() + " = @p" + (i + 1)));
 
-            return Execute("UPDATE TOTALSCHEDULE SET " + set + " WHERE SEQ = @p0", values) > 0;
+            return Execute("UPDATE TOTALSCHEDULE SET " + set + " WHERE SEQ = @p0 AND EMAIL_ALIAS = @p" + (values.Length - 1), values) > 0;
         }
 
         /// <summary>
@@ -183,11 +183,11 @@ namespace EP.PA.Contents.TotalSchedule
         }
 
         /// <summary>
-        /// 시작을 chng_dt(날짜면 시각은 그대로)로 옮기고 기간은 유지
+        /// 작성자 본인의 일정 시작을 chng_dt(날짜면 시각은 그대로)로 옮기고 기간은 유지
         /// </summary>
-        public bool MoveSchedule(string chng_dt, string seq)
+        public bool MoveSchedule(string chng_dt, string seq, string emailAlias)
         {
-            DataTable dt = Fill("SELECT START_DT, END_DT FROM TOTALSCHEDULE WHERE SEQ = @p0", seq);
+            DataTable dt = Fill("SELECT START_DT, END_DT FROM TOTALSCHEDULE WHERE SEQ = @p0 AND EMAIL_ALIAS = @p1", seq, emailAlias);
             if (dt.Rows.Count == 0)
                 return false;
 

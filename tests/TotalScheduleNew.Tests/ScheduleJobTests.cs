@@ -99,6 +99,8 @@ namespace TotalScheduleNew.Tests
             string cookie = Portal.Cookie("modifier");
             string seq = Portal.NewSchedule(cookie, "Before", "2026-04-06 08:00", "2026-04-06 09:00", "p19", "N", "p20", "U;mod_old;old@corp.com");
 
+            Portal.Call(Portal.Cookie("intruder"), "mode", "schmod", "seq", seq, "p3", "1", "p7", "Intruded", "p9", "2026-04-06 08:00", "p10", "2026-04-06 09:00", "p13", "0", "p14", "0");
+            Assert.Equal("Before", Portal.Sql("SELECT TITLE FROM TOTALSCHEDULE WHERE SEQ = " + seq + ";"));
             JObject answer = Portal.CallJson(cookie, "mode", "schmod", "seq", seq, "p1", "ORGAN", "p2", "2026-12-01", "p3", "3", "p7", "After", "p9", "2026-04-07 13:00", "p10", "2026-04-07 15:00",
                                              "p11", "ORGAN", "p12", "00", "p13", "0", "p14", "0", "p19", "N", "p20", "U;mod_new;new@corp.com", "p21", "N", "p22", "N", "p23", "N");
 
@@ -128,6 +130,7 @@ namespace TotalScheduleNew.Tests
             string cookie = Portal.Cookie("mover");
             string seq = Portal.NewSchedule(cookie, "Moving", "2026-07-01 09:00", "2026-07-01 10:30");
 
+            Assert.Equal("false", (string)Portal.CallJson(Portal.Cookie("intruder"), "mode", "scheduleMove", "p1", seq, "p2", "2026-07-02")["rst"]);
             Assert.Equal("true", (string)Portal.CallJson(cookie, "mode", "scheduleMove", "p1", seq, "p2", "2026-07-03")["rst"]);
             Assert.Equal("2026-07-03 09:00|2026-07-03 10:30", Portal.Sql("SELECT START_DT, END_DT FROM TOTALSCHEDULE WHERE SEQ = " + seq + ";"));
             Assert.Equal("true", (string)Portal.CallJson(cookie, "mode", "scheduleMove", "p1", seq, "p2", "2026-07-04 23:00")["rst"]);

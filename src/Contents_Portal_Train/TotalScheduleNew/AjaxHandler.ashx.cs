@@ -515,7 +515,7 @@ namespace TotalScheduleNew
             {
                 using (ProcTrains procSche = new ProcTrains())
                 {
-                    bool rst = procSche.MoveSchedule(chng_dt, seq);
+                    bool rst = procSche.MoveSchedule(chng_dt, seq, this._userInfo.EmailAlias);
                     if (rst)
                         code = "true";
                     else
