@@ -543,7 +543,7 @@ namespace TotalScheduleNew
         private void SharedUserApprove(HttpContext context)
         {
             string jsonData = "{{\"rst\":\"{0}\", \"data\": {1}, \"msg\":\"{2}\"}}";
-            bool bisLib = true;
+            bool approved = true;
             string rst = string.Empty;
             string data = "{}";
             string msg = string.Empty;
@@ -553,10 +553,10 @@ namespace TotalScheduleNew
             {
                 using (ProcTrains proc = new ProcTrains())
                 {
-                    bisLib = proc.approveShareUser(email);
+                    approved = proc.approveShareUser(email);
                 }
 
-                if (bisLib)
+                if (approved)
                 {
                     rst = "true";
                     msg = "승인하였습니다.";
@@ -605,17 +605,17 @@ namespace TotalScheduleNew
             {
                 using (ProcTrains proc = new ProcTrains())
                 {
-                    String[] tmpStrArray1, tmpStrArray2;
-                    tmpStrArray1 = email.Split(';');
-                    foreach (string emailTmp in tmpStrArray1)
+                    String[] shareTargets, targetFields;
+                    shareTargets = email.Split(';');
+                    foreach (string emailTmp in shareTargets)
                     {
-                        tmpStrArray2 = emailTmp.Split(',');
-                        if (tmpStrArray2.Length == 3)
+                        targetFields = emailTmp.Split(',');
+                        if (targetFields.Length == 3)
                         {
-                            rst = (rst) ? proc.insShareUser(this._userInfo.UUID, emailTmp.Split(',')[2]) : false;
+                            rst = (rst) ? proc.insShareUser(this._userInfo.UUID, targetFields[2]) : false;
                             if (rst)
                             {
-                                sendEmail = sendEmail + emailTmp.Split(',')[1] + ";";
+                                sendEmail = sendEmail + targetFields[1] + ";";
                             }
                         }
                     }
