@@ -198,9 +198,6 @@ namespace TotalScheduleNew
             bool rslt = false;
             string[] pList = new string[24];
 
-            string free_share_yn = GRV("p21");
-            string share_yn = GRV("p22");
-            string share_list = GRV("p20");
             pList[0] = this._userInfo.EmailAlias;
             pList[1] = GRV("p1"); //schedulecategory
             pList[2] = GRV("p2"); //write_date
@@ -280,10 +277,6 @@ namespace TotalScheduleNew
             string seq = null;
 
             string[] pList = new string[25];
-
-            string free_share_yn = GRV("p21");
-            string share_yn = GRV("p22");
-            string share_list = GRV("p20");
 
             pList[0] = this._userInfo.EmailAlias;
             pList[1] = GRV("p1"); //schedulecategory
@@ -403,7 +396,6 @@ namespace TotalScheduleNew
                             string categoryCode = string.Empty;
                             string subDeptYN = string.Empty;
                             string emailAlias = string.Empty;
-                            string attr = string.Empty;
 
                             string[] aryListTmp = shareTmp.Split(';');
 
@@ -448,12 +440,11 @@ namespace TotalScheduleNew
                                 }
                             }
 
-                            attr = pSeq;
                             string scheduleCategoryType = pCategoryType;
                             string loginUser = shareTmp;
                             using (ProcTrains procTrains = new ProcTrains())
                             {
-                                procTrains.insShareSchedule(categoryTypeCode, attr, categoryCode, scheduleCategoryType, subDeptYN, emailAlias,
+                                procTrains.insShareSchedule(categoryTypeCode, pSeq, categoryCode, scheduleCategoryType, subDeptYN, emailAlias,
                                                                loginUser);
                             }
                         }//if(!shareTmp.Equals(""))
