@@ -1075,8 +1075,6 @@ namespace TotalScheduleNew
 
                             string eday = drRow["ALL_DAY"].ToString().Equals("1") ? Convert.ToDateTime(drRow["END_DT"].ToString()).ToString("yyyy-MM-dd") : Convert.ToDateTime(drRow["END_DT"].ToString()).ToString("yyyy-MM-dd HH:mm");
 
-                            string schedulCategory = string.Empty;
-
                             if (!drRow["EMAIL_ALIAS"].ToString().Equals(_userInfo.EmailAlias))
                                 list.Add(
                                     new MyDateList(
